@@ -23,11 +23,10 @@ namespace ChristmasQuotes
                 while (reader.Read())
                 {
                     if (reader.NodeType == XmlNodeType.Element)
-                        if (reader.Name == matchName)
+                        // ReadFrom moves the reader past the element, onto a matching sibling
+                        // that directly follows, which this loop then reads too.
+                        while (reader.NodeType == XmlNodeType.Element && reader.Name == matchName)
                         {
-                            // ReadFrom moves the reader past the element, and the loop's next Read
-                            // then moves on again. A matching sibling that directly follows may
-                            // therefore be skipped.
                             XElement el = XNode.ReadFrom(reader) as XElement;
                             if (el != null)
                                 yield return el;

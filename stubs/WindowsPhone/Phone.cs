@@ -1,0 +1,237 @@
+// Stand-in of the Windows Phone SDK's Microsoft.Phone.Controls and Microsoft.Phone.Shell: only the
+// types and members that the app's files call. The frame and its pages are driven by the phone
+// stand-in (Device.cs).
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Navigation;
+using Microsoft.Phone.Shell;
+using WindowsPhone;
+
+namespace Microsoft.Phone.Controls
+{
+    public enum PageOrientation
+    {
+        None,
+        Portrait,
+        Landscape,
+        PortraitUp,
+        PortraitDown,
+        LandscapeLeft,
+        LandscapeRight
+    }
+
+    public class PhoneApplicationFrame : ContentControl
+    {
+        private readonly Stack<PhoneApplicationPage> m_backStack = new Stack<PhoneApplicationPage>();
+
+        public PhoneApplicationFrame()
+        {
+            // The phone drives the frame that the app creates.
+            Device.Frame = this;
+        }
+
+        public event EventHandler<NavigationEventArgs> Navigated;
+
+        public event EventHandler<NavigationFailedEventArgs> NavigationFailed;
+
+        public PageOrientation Orientation { get; set; } = PageOrientation.PortraitUp;
+
+        internal Uri CurrentSource { get; private set; }
+
+        /// <summary>
+        /// Setting the source navigates to it.
+        /// </summary>
+        public Uri Source
+        {
+            get { return CurrentSource; }
+            set { Navigate(value); }
+        }
+
+        internal PhoneApplicationPage CurrentPage => Content as PhoneApplicationPage;
+
+        internal bool CanGoBack => m_backStack.Count > 0;
+
+        internal void Navigate(Uri source)
+        {
+            var assembly = Application.Current.GetType().Assembly;
+            Type type;
+            try
+            {
+                type = assembly.GetType(XamlLoader.ClassOf(XamlLoader.Read(assembly, source)), true);
+            }
+            catch (Exception)
+            {
+                NavigationFailed?.Invoke(this, new NavigationFailedEventArgs());
+                throw;
+            }
+            var page = (PhoneApplicationPage)Activator.CreateInstance(type);
+            page.Source = source;
+            if (CurrentPage != null)
+            {
+                m_backStack.Push(CurrentPage);
+            }
+            Show(page);
+        }
+
+        internal void GoBack()
+        {
+            Show(m_backStack.Pop());
+        }
+
+        private void Show(PhoneApplicationPage page)
+        {
+            Content = page;
+            CurrentSource = page.Source;
+            page.NavigationService = new NavigationService(this);
+            var args = new NavigationEventArgs(page.Source);
+            Navigated?.Invoke(this, args);
+            page.RaiseNavigatedTo(args);
+            page.RaiseLoaded();
+        }
+    }
+
+    public class PhoneApplicationPage : ContentControl
+    {
+        public ApplicationBar ApplicationBar { get; set; }
+
+        public NavigationService NavigationService { get; internal set; }
+
+        internal Uri Source { get; set; }
+
+        public event EventHandler<CancelEventArgs> BackKeyPress;
+
+        public event EventHandler<ManipulationCompletedEventArgs> ManipulationCompleted;
+
+        protected virtual void OnNavigatedTo(NavigationEventArgs e)
+        {
+        }
+
+        internal void RaiseNavigatedTo(NavigationEventArgs e)
+        {
+            OnNavigatedTo(e);
+        }
+
+        internal bool RaiseBackKeyPress()
+        {
+            var args = new CancelEventArgs();
+            BackKeyPress?.Invoke(this, args);
+            return args.Cancel;
+        }
+    }
+
+    /// <summary>
+    /// The phone's browser. Loading pages is not part of this stand-in yet: Navigate records the
+    /// address, which the screen shows.
+    /// </summary>
+    public class WebBrowser : FrameworkElement
+    {
+        public Uri Source { get; private set; }
+
+        public event EventHandler<NavigationEventArgs> LoadCompleted;
+
+        public void Navigate(Uri uri)
+        {
+            Source = uri;
+        }
+
+        public string SaveToString()
+        {
+            return "";
+        }
+    }
+}
+
+namespace Microsoft.Phone.Shell
+{
+    public class ApplicationBar
+    {
+        public List<ApplicationBarIconButton> Buttons { get; } = new List<ApplicationBarIconButton>();
+        public List<ApplicationBarMenuItem> MenuItems { get; } = new List<ApplicationBarMenuItem>();
+        public bool IsMenuEnabled { get; set; }
+        public bool IsVisible { get; set; }
+        public double Opacity { get; set; }
+    }
+
+    public class ApplicationBarMenuItem
+    {
+        public ApplicationBarMenuItem()
+        {
+        }
+
+        public ApplicationBarMenuItem(string text)
+        {
+            Text = text;
+        }
+
+        public string Text { get; set; }
+
+        public event EventHandler Click;
+
+        internal void RaiseClick()
+        {
+            Click?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    public class ApplicationBarIconButton : ApplicationBarMenuItem
+    {
+        public ApplicationBarIconButton(Uri iconUri)
+        {
+            IconUri = iconUri;
+        }
+
+        public Uri IconUri { get; set; }
+    }
+
+    public static class SystemTray
+    {
+        public static bool IsVisible { get; set; }
+    }
+
+    public class LaunchingEventArgs : EventArgs
+    {
+    }
+
+    public class ActivatedEventArgs : EventArgs
+    {
+    }
+
+    public class DeactivatedEventArgs : EventArgs
+    {
+    }
+
+    public class ClosingEventArgs : EventArgs
+    {
+    }
+
+    public class PhoneApplicationService
+    {
+        public PhoneApplicationService()
+        {
+            Current = this;
+        }
+
+        public static PhoneApplicationService Current { get; private set; }
+
+        public IDictionary<string, object> State { get; } = new Dictionary<string, object>();
+
+        public event EventHandler<LaunchingEventArgs> Launching;
+        public event EventHandler<ActivatedEventArgs> Activated;
+        public event EventHandler<DeactivatedEventArgs> Deactivated;
+        public event EventHandler<ClosingEventArgs> Closing;
+
+        internal void RaiseLaunching()
+        {
+            Launching?.Invoke(this, new LaunchingEventArgs());
+        }
+
+        internal void RaiseClosing()
+        {
+            Closing?.Invoke(this, new ClosingEventArgs());
+        }
+    }
+}
