@@ -100,7 +100,7 @@ namespace WindowsPhone
         private static void Print()
         {
             PhoneApplicationPage page = Frame.CurrentPage;
-            Console.WriteLine("== " + Frame.CurrentSource + " ==");
+            Console.WriteLine("== " + Frame.Source + " ==");
             foreach (UIElement element in Visible(page))
             {
                 string text = element is TextBlock textBlock ? textBlock.Text

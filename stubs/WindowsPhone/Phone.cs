@@ -27,9 +27,11 @@ namespace Microsoft.Phone.Controls
     public class PhoneApplicationFrame : ContentControl
     {
         private readonly Stack<PhoneApplicationPage> m_backStack = new Stack<PhoneApplicationPage>();
+        private readonly NavigationService m_navigationService;
 
         public PhoneApplicationFrame()
         {
+            m_navigationService = new NavigationService(this);
             // The phone drives the frame that the app creates.
             Device.Frame = this;
         }
@@ -40,14 +42,12 @@ namespace Microsoft.Phone.Controls
 
         public PageOrientation Orientation { get; set; } = PageOrientation.PortraitUp;
 
-        internal Uri CurrentSource { get; private set; }
-
         /// <summary>
-        /// Setting the source navigates to it.
+        /// The current page's address; setting it navigates there.
         /// </summary>
         public Uri Source
         {
-            get { return CurrentSource; }
+            get { return CurrentPage?.Source; }
             set { Navigate(value); }
         }
 
@@ -85,8 +85,7 @@ namespace Microsoft.Phone.Controls
         private void Show(PhoneApplicationPage page)
         {
             Content = page;
-            CurrentSource = page.Source;
-            page.NavigationService = new NavigationService(this);
+            page.NavigationService = m_navigationService;
             var args = new NavigationEventArgs(page.Source);
             Navigated?.Invoke(this, args);
             page.RaiseNavigatedTo(args);

@@ -26,7 +26,7 @@ namespace WindowsPhone
             string path = address.OriginalString;
             int component = path.IndexOf(";component/");
             path = component == -1 ? path.TrimStart('/') : path.Substring(component + ";component/".Length);
-            using (var stream = assembly.GetManifestResourceStream(path.Split('?')[0]))
+            using (var stream = assembly.GetManifestResourceStream(path))
             {
                 if (stream == null)
                 {
