@@ -349,9 +349,9 @@ namespace ChristmasQuotes
                 {
                     int year = userBirthday.Year;
 
-                    // Year and month go through a string round trip to become unsigned values. The
-                    // BirthDate object is built but not passed on anywhere here.
+                    // Year and month go through a string round trip to become unsigned values.
                     BirthDate userbirth = new BirthDate(System.UInt32.Parse(year.ToString()), System.UInt32.Parse(userBirthday.Month.ToString()));
+                    AdControl.BirthDate = userbirth;
                 }
 
                 if (appSettings.UserGender != null && appSettings.UserGender != "")

@@ -1,17 +1,22 @@
 // Stand-in of the phone itself: starts the app from its install folder, drives its frame, runs
 // its UI thread, prints the current page as text after each command and reads the user's
-// commands, one a line, from standard input: tap NAME-OR-CONTENT, appbar TEXT, back, quit.
+// commands, one a line, from standard input: tap NAME-OR-CONTENT, appbar TEXT, flick DX DY,
+// rotate ORIENTATION, back, deactivate, quit.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Numerics;
+using System.Runtime.Serialization;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
+using Microsoft.Xna.Framework.Input.Touch;
 
 namespace WindowsPhone
 {
@@ -27,11 +32,29 @@ namespace WindowsPhone
             SynchronizationContext.SetSynchronizationContext(s_uiThread);
 
             Type app = typeof(Device).Assembly.GetTypes().First(type => type.IsSubclassOf(typeof(Application)));
+            Network.Start();
             Run(() => Activator.CreateInstance(app));
-            string page = (string)XDocument.Load(Path.Combine("Properties", "WMAppManifest.xml"))
-                .Descendants().First(task => task.Name.LocalName == "DefaultTask").Attribute("NavigationPage");
-            Run(() => PhoneApplicationService.Current.RaiseLaunching());
-            Run(() => Frame.Navigate(new Uri("/" + page, UriKind.Relative)));
+            string page;
+            if (File.Exists(TombstonePath))
+            {
+                // Resuming a tombstoned app: its State and page come back, and the file goes.
+                XElement tombstone = XElement.Load(TombstonePath);
+                File.Delete(TombstonePath);
+                foreach (XElement entry in tombstone.Elements("Entry"))
+                {
+                    var serializer = new DataContractSerializer(Type.GetType((string)entry.Attribute("Type")));
+                    PhoneApplicationService.Current.State[(string)entry.Attribute("Key")] = serializer.ReadObject(entry.Elements().First().CreateReader());
+                }
+                page = (string)tombstone.Attribute("Page");
+                Run(() => PhoneApplicationService.Current.RaiseActivated());
+            }
+            else
+            {
+                page = "/" + (string)XDocument.Load(Path.Combine("Properties", "WMAppManifest.xml"))
+                    .Descendants().First(task => task.Name.LocalName == "DefaultTask").Attribute("NavigationPage");
+                Run(() => PhoneApplicationService.Current.RaiseLaunching());
+            }
+            Run(() => Frame.Navigate(new Uri(page, UriKind.Relative)));
             Settle();
 
             string line;
@@ -47,8 +70,17 @@ namespace WindowsPhone
                     case "appbar":
                         Run(() => AppBar(argument));
                         break;
+                    case "flick":
+                        Run(() => Flick(argument));
+                        break;
+                    case "rotate":
+                        Frame.Orientation = Enum.Parse<PageOrientation>(argument);
+                        break;
                     case "back":
                         Run(Back);
+                        break;
+                    case "deactivate":
+                        Run(Deactivate);
                         break;
                     case "quit":
                         return;
@@ -146,6 +178,43 @@ namespace WindowsPhone
         }
 
         /// <summary>
+        /// A flick with that delta: the gesture is queued on the touch panel, then the page's
+        /// manipulation ends.
+        /// </summary>
+        private static void Flick(string delta)
+        {
+            float[] xy = delta.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(float.Parse).ToArray();
+            TouchPanel.Gestures.Enqueue(new GestureSample { GestureType = GestureType.Flick, Delta = new Vector2(xy[0], xy[1]) });
+            Frame.CurrentPage.RaiseManipulationCompleted();
+        }
+
+        private static string TombstonePath => Path.Combine(IsolatedStorageSettings.Folder, "Tombstone.xml");
+
+        /// <summary>
+        /// Leaving the app: Deactivated, then its State and current page are kept in the phone's
+        /// storage for the next start, and the app ends.
+        /// </summary>
+        private static void Deactivate()
+        {
+            PhoneApplicationService.Current.RaiseDeactivated();
+            var tombstone = new XElement("Tombstone", new XAttribute("Page", Frame.Source));
+            foreach (var entry in PhoneApplicationService.Current.State)
+            {
+                var value = new XDocument();
+                using (var writer = value.CreateWriter())
+                {
+                    new DataContractSerializer(entry.Value.GetType()).WriteObject(writer, entry.Value);
+                }
+                tombstone.Add(new XElement("Entry", new XAttribute("Key", entry.Key),
+                    new XAttribute("Type", entry.Value.GetType().AssemblyQualifiedName), value.Root));
+            }
+            Directory.CreateDirectory(IsolatedStorageSettings.Folder);
+            tombstone.Save(TombstonePath);
+            Console.WriteLine("The app was deactivated.");
+            Environment.Exit(0);
+        }
+
+        /// <summary>
         /// The back key: unless the page cancels it, goes back a page, or on the first page
         /// closes the app.
         /// </summary>
@@ -187,7 +256,11 @@ namespace WindowsPhone
 
         public override void OperationCompleted()
         {
-            Interlocked.Decrement(ref m_outstanding);
+            // Wakes the phone when the last operation ends without posting its completion.
+            if (Interlocked.Decrement(ref m_outstanding) == 0)
+            {
+                m_queue.Add(() => { });
+            }
         }
 
         public override SynchronizationContext CreateCopy()

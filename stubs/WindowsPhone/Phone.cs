@@ -4,6 +4,9 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -114,6 +117,11 @@ namespace Microsoft.Phone.Controls
             OnNavigatedTo(e);
         }
 
+        internal void RaiseManipulationCompleted()
+        {
+            ManipulationCompleted?.Invoke(this, new ManipulationCompletedEventArgs());
+        }
+
         internal bool RaiseBackKeyPress()
         {
             var args = new CancelEventArgs();
@@ -123,11 +131,13 @@ namespace Microsoft.Phone.Controls
     }
 
     /// <summary>
-    /// The phone's browser. Loading pages is not part of this stand-in yet: Navigate records the
-    /// address, which the screen shows.
+    /// The phone's browser: loads a page asynchronously, following redirects, and raises
+    /// LoadCompleted on the UI thread with the final address as the app would see it.
     /// </summary>
     public class WebBrowser : FrameworkElement
     {
+        private string m_page = "";
+
         public Uri Source { get; private set; }
 
         public event EventHandler<NavigationEventArgs> LoadCompleted;
@@ -135,11 +145,46 @@ namespace Microsoft.Phone.Controls
         public void Navigate(Uri uri)
         {
             Source = uri;
+            SynchronizationContext uiThread = SynchronizationContext.Current;
+            uiThread.OperationStarted();
+            Task.Run(async () =>
+            {
+                try
+                {
+                    using (var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+                    {
+                        HttpResponseMessage response = await client.GetAsync(Network.Map(uri));
+                        while (response.Headers.Location != null)
+                        {
+                            uri = new Uri(uri, response.Headers.Location);
+                            response = await client.GetAsync(Network.Map(uri));
+                        }
+                        string page = await response.Content.ReadAsStringAsync();
+                        if (response.Content.Headers.ContentType?.MediaType == "text/plain")
+                        {
+                            page = "<html><body><pre>" + page.Replace("&", "&amp;") + "</pre></body></html>";
+                        }
+                        uiThread.Post(state =>
+                        {
+                            Source = uri;
+                            m_page = page;
+                            LoadCompleted?.Invoke(this, new NavigationEventArgs(uri));
+                        }, null);
+                    }
+                }
+                finally
+                {
+                    uiThread.OperationCompleted();
+                }
+            });
         }
 
+        /// <summary>
+        /// The page as the browser holds it.
+        /// </summary>
         public string SaveToString()
         {
-            return "";
+            return m_page;
         }
     }
 }
@@ -226,6 +271,16 @@ namespace Microsoft.Phone.Shell
         internal void RaiseLaunching()
         {
             Launching?.Invoke(this, new LaunchingEventArgs());
+        }
+
+        internal void RaiseActivated()
+        {
+            Activated?.Invoke(this, new ActivatedEventArgs());
+        }
+
+        internal void RaiseDeactivated()
+        {
+            Deactivated?.Invoke(this, new DeactivatedEventArgs());
         }
 
         internal void RaiseClosing()

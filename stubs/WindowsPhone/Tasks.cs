@@ -74,13 +74,16 @@ namespace Microsoft.Advertising.Mobile.UI
     {
         public static bool TestMode { get; set; }
         public static Gender Gender { get; set; }
+        public static BirthDate BirthDate { get; set; }
 
         public string ApplicationId { get; set; }
         public string AdUnitId { get; set; }
 
         public void RequestNextAd()
         {
-            Console.WriteLine("ad requested: " + AdUnitId);
+            Console.WriteLine("ad requested: " + AdUnitId
+                + (Gender != Gender.Unknown ? ", gender " + Gender : "")
+                + (BirthDate != null ? ", birth date " + BirthDate.Year + "/" + BirthDate.Month : ""));
         }
     }
 }

@@ -14,13 +14,26 @@ namespace ChristmasQuotes.Tests
 
         public static string Run(string storage, params string[] commands)
         {
-            var start = new ProcessStartInfo("dotnet", Path.Combine(InstallFolder, "ChristmasQuotes.dll"))
+            return RunWith(InstallFolder, storage, null, commands);
+        }
+
+        /// <summary>
+        /// Runs the app installed in that folder, its network pointed at the Facebook stand-in
+        /// when facebookUrl is given.
+        /// </summary>
+        public static string RunWith(string installFolder, string storage, string facebookUrl, params string[] commands)
+        {
+            var start = new ProcessStartInfo("dotnet", Path.Combine(installFolder, "ChristmasQuotes.dll"))
             {
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
                 UseShellExecute = false
             };
             start.Environment["PHONE_STORAGE"] = storage;
+            if (facebookUrl != null)
+            {
+                start.Environment["FACEBOOK_URL"] = facebookUrl;
+            }
             using (var phone = Process.Start(start))
             {
                 phone.StandardInput.Write(string.Join("\n", commands.Append("quit")) + "\n");
@@ -42,6 +55,22 @@ namespace ChristmasQuotes.Tests
         public static string NewStorage()
         {
             return Directory.CreateTempSubdirectory("phone").FullName;
+        }
+
+        /// <summary>
+        /// A copy of the app's install folder whose ChristmasQuotes.xml holds these quotes.
+        /// </summary>
+        public static string Install(string quotes)
+        {
+            string folder = Directory.CreateTempSubdirectory("install").FullName;
+            foreach (string file in Directory.GetFiles(InstallFolder, "ChristmasQuotes.*"))
+            {
+                File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+            }
+            Directory.CreateDirectory(Path.Combine(folder, "Properties"));
+            File.Copy(Path.Combine(InstallFolder, "Properties", "WMAppManifest.xml"), Path.Combine(folder, "Properties", "WMAppManifest.xml"));
+            File.WriteAllText(Path.Combine(folder, "ChristmasQuotes.xml"), quotes);
+            return folder;
         }
     }
 }

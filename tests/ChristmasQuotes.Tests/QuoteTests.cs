@@ -16,7 +16,7 @@ namespace ChristmasQuotes.Tests
         /// <summary>
         /// The quote a screen shows, checked to be one of the file's with "- author" under it.
         /// </summary>
-        private static string ShownQuote(string screen)
+        internal static string ShownQuote(string screen)
         {
             string[] lines = screen.Split('\n');
             XElement quote = s_quotes.Single(q => q.Element("d").Value == lines[1]);
