@@ -180,7 +180,7 @@ namespace ChristmasQuotes
             e.Handled = true;
             // This must be set before navigating, because ErrorPage reads it in OnNavigatedTo.
             ErrorPage.Exception = e.ExceptionObject;
-            (Application.Current.RootVisual as PhoneApplicationFrame).Source =
+            RootFrame.Source =
                 new Uri("/ErrorPage.xaml", UriKind.Relative);
 
         }

@@ -46,14 +46,17 @@ namespace ChristmasQuotes
                     // it, normally "=".
                     string txtAppend = strPhotoPageSource.Substring(CutStart + 13);
                     // The token ends at the closing pre tag. The upper-case form is tried first,
-                    // then lower-case.
+                    // then lower-case; with neither, the rest of the page is kept.
                     CutStart = txtAppend.IndexOf("</PRE>");
                     if (CutStart == -1)
                     {
                         CutStart = txtAppend.IndexOf("</pre>");
                     }
 
-                    txtAppend = txtAppend.Substring(0, CutStart);
+                    if (CutStart != -1)
+                    {
+                        txtAppend = txtAppend.Substring(0, CutStart);
+                    }
                     // The page source encodes & as &amp;, so an expiry suffix is cut off here. For
                     // example, "abc&amp;expires=5183" becomes "abc".
                     CutStart = txtAppend.IndexOf("&amp;expires=");
@@ -109,8 +112,8 @@ namespace ChristmasQuotes
                 // deserialize the result into the object using the JSON Serializer
                 try
                 {
-                    // A parse failure or a null HomeTown lands in the catch and leaves the user
-                    // null. Fields already saved earlier in this block are kept.
+                    // A parse failure lands in the catch and leaves the user null. A profile
+                    // without a home town stores none.
                     m_CurFacebookUser = JsonStringSerializer.Deserialize<FBUser>(e.Result);
 
                     //save the user data into isolated storage
@@ -120,7 +123,7 @@ namespace ChristmasQuotes
                     }
 
                     ap.UserBirthday = m_CurFacebookUser.Birthday;
-                    ap.UserHomeTown = m_CurFacebookUser.HomeTown.Name;
+                    ap.UserHomeTown = m_CurFacebookUser.HomeTown != null ? m_CurFacebookUser.HomeTown.Name : null;
                     ap.UserGender = m_CurFacebookUser.Gender;
                 }
                 catch (Exception)

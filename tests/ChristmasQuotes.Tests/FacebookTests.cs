@@ -112,7 +112,7 @@ namespace ChristmasQuotes.Tests
         }
 
         [Fact]
-        public void AProfileWithoutAHometownKeepsTheTokenAndTheBirthday()
+        public void AProfileWithoutAHometownKeepsTheTokenTheBirthdayAndTheGender()
         {
             string profile = Path.GetTempFileName();
             File.WriteAllText(profile, "{\"id\":\"7\",\"name\":\"Ann\",\"birthday\":\"12/25/1985\",\"gender\":\"female\"}");
@@ -122,7 +122,7 @@ namespace ChristmasQuotes.Tests
                     Phone.NewStorage(), facebook.Url, s_logIn.Concat(new[] { "appbar share", "tap facebook" }).ToArray());
 
                 Assert.Contains("You successfully logged into Facebook.", output);
-                Assert.Contains("==\nad requested: YOUR_AD_UNIT_ID, birth date 1985/12\n", output);
+                Assert.Contains("==\nad requested: YOUR_AD_UNIT_ID, gender Female, birth date 1985/12\n", output);
                 Assert.Contains("Quote posted to your FB wall!", output);
                 Assert.Contains("\nmessage: Peace.\ncaption:  - anonymous quote\n", facebook.Stop());
             }
