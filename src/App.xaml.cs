@@ -57,7 +57,6 @@ namespace ChristmasQuotes
 
             //save 123 daily quotes into RAM
             Int32 dailyQuotes = 123;
-            Int32 num = 123;
             List<Quotation> dailyQuotesList = new List<Quotation>();
             Uri fileUri = new Uri("ChristmasQuotes.xml", UriKind.Relative);
             String filePath = fileUri.ToString();
@@ -67,7 +66,7 @@ namespace ChristmasQuotes
             Int32[] numbers = new Int32[dailyQuotes];
             for (Int32 i = 0; i < numbers.Length; ++i)
             {
-                numbers[i] = rnd.Next(1, num);
+                numbers[i] = rnd.Next(1, dailyQuotes);
             }
 
             // Each quote gets a random Guid as its sort key, which shuffles the whole file. Take

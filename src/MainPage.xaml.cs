@@ -125,8 +125,8 @@ namespace ChristmasQuotes
             {
                 m_fbPost.TheCaption = " - anonymous quote";
             }
-            m_fbPost.TheName = "Christmas Quotes";
-            m_fbPost.TheLink = "http://www.facebook.com/apps/application.php?id=YOUR_FACEBOOK_APP_ID";
+            m_fbPost.TheName = App.AppName;
+            m_fbPost.TheLink = App.faceBookLink;
             m_fbPost.ThePictureLink = "http://www.callatro.com/quotes/ChristmasTree50x50.png";
 
             // An empty token means not logged in; both failure paths below clear it, so a failed
