@@ -372,8 +372,6 @@ namespace ChristmasQuotes
                 }
             }
 
-            int iCurrentQuote = sessionQuotes.currentQuoteIndex;
-
             loadNewQuote();
         }
 
