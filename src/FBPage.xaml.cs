@@ -38,13 +38,13 @@ namespace ChristmasQuotes
             {
                 // Get access to the access_token of the user
                 //get page source
-                string strPhotoPageSource = wbLogin.SaveToString();
-                if (strPhotoPageSource.Contains("access_token"))
+                string strPageSource = wbLogin.SaveToString();
+                if (strPageSource.Contains("access_token"))
                 {
-                    int CutStart = strPhotoPageSource.IndexOf("access_token");
+                    int CutStart = strPageSource.IndexOf("access_token");
                     // Adding 13 skips "access_token" (12 characters) plus the one character after
                     // it, normally "=".
-                    string txtAppend = strPhotoPageSource.Substring(CutStart + 13);
+                    string txtAppend = strPageSource.Substring(CutStart + 13);
                     // The token ends at the closing pre tag. The upper-case form is tried first,
                     // then lower-case; with neither, the rest of the page is kept.
                     CutStart = txtAppend.IndexOf("</PRE>");

@@ -17,10 +17,10 @@ namespace ChristmasQuotes.HelperClasses
             DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(T));
             byte[] bytes = Encoding.UTF8.GetBytes(strData);
 
-            MemoryStream stream1 = new MemoryStream(bytes);
+            MemoryStream stream = new MemoryStream(bytes);
 
-            T deserializedData = serializer.ReadObject(stream1) as T;
-            stream1.Dispose();
+            T deserializedData = serializer.ReadObject(stream) as T;
+            stream.Dispose();
 
             return deserializedData;
         }
